@@ -45,10 +45,13 @@ public class GameTests
 		for (int i = 0; i < Mathf.RoundToInt(seconds / Time.fixedDeltaTime); i++)
 		{
 			PlayerLoop.Step();
-			foreach (TokkiesController enemy in calm ? Find<TokkiesController>() : new TokkiesController[0])
+			if (calm)
 			{
-				enemy.gameObject.SetActive(false);
-				enemies.Add(enemy);
+				foreach (TokkiesController enemy in Find<TokkiesController>())
+				{
+					enemy.gameObject.SetActive(false);
+					enemies.Add(enemy);
+				}
 			}
 		}
 	}
@@ -72,6 +75,9 @@ public class GameTests
 	}
 
 
+	/// <summary>
+	/// The player waits against the right wall, where no pickup lands (they land within x ±8).
+	/// </summary>
 	Powerup WaitFor(Powerup.e_PowerupClass powerupClass)
 	{
 		for (int i = 0; i < 100 * 50; i++)
@@ -81,7 +87,7 @@ public class GameTests
 			{
 				return powerup;
 			}
-			Run(0.02f, true);
+			Run(0.02f, true, "right");
 		}
 		return null;
 	}
@@ -214,7 +220,8 @@ public class GameTests
 			{
 				pickupPhases[powerup] = phase;
 			}
-			Run(0.02f, true);
+			// Against the right wall, where no pickup lands.
+			Run(0.02f, true, "right");
 		}
 
 		Assert.Equal(new[] { 0, 1, 2, 3, 7, 8 }, enemyPhases);
