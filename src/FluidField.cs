@@ -235,6 +235,12 @@ public class FluidField : MonoBehaviour
 	}
 
 
+	void OnDestroy()
+	{
+		Destroy(fluidTexture);
+	}
+
+
 	void UpdateTextureArray_VelocityDirection(Color[] someTextureArray, float intensity = 1.0f)
 	{
 		for (int x = 0; x < Defines.fluidTextureSize[0]; x++)

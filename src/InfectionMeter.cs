@@ -42,6 +42,11 @@ public class InfectionMeter : MonoBehaviour
 		infectionMeterMaterial.mainTexture = infectionMeterTexture;
 	}
 
+	void OnDestroy()
+	{
+		Destroy(infectionMeterTexture);
+	}
+
 	void UpdateTextureArray(float infectionLevel)
 	{
 		for(int x = 0; x < textureDimensions[0]; x++)

@@ -36,11 +36,15 @@ namespace UnityEngine
 
 
 		/// <summary>
-		/// The object and its children leave the scene at the end of the step.
+		/// A GameObject and its children leave the scene at the end of the step; other objects hold
+		/// nothing outside the runtime here.
 		/// </summary>
-		public static void Destroy(GameObject gameObject)
+		public static void Destroy(Object obj)
 		{
-			PlayerLoop.destroyed.Add(gameObject);
+			if (obj is GameObject gameObject)
+			{
+				PlayerLoop.destroyed.Add(gameObject);
+			}
 		}
 
 

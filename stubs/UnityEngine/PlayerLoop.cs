@@ -9,8 +9,8 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// One Step is one physics step and one frame: Start for scripts not yet started, FixedUpdate,
-	/// physics, OnTriggerEnter2D, Update, then destroyed objects leave and Time advances. Scripts
-	/// made during a step run from the next one.
+	/// physics, OnTriggerEnter2D, Update, then destroyed objects get OnDestroy and leave, and Time
+	/// advances. Scripts made during a step run from the next one.
 	/// </summary>
 	public static class PlayerLoop
 	{
@@ -68,6 +68,7 @@ namespace UnityEngine
 
 		static void Remove(GameObject gameObject)
 		{
+			gameObject.components.ForEach(component => Send(component, "OnDestroy"));
 			scene.Remove(gameObject);
 			started.ExceptWith(gameObject.components);
 			foreach (Transform child in gameObject.transform.children)
