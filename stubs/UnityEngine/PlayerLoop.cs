@@ -68,8 +68,11 @@ namespace UnityEngine
 
 		static void Remove(GameObject gameObject)
 		{
-			gameObject.components.ForEach(component => Send(component, "OnDestroy"));
-			scene.Remove(gameObject);
+			// Destroyed with its parent in the same step, an object hears OnDestroy once.
+			if (scene.Remove(gameObject))
+			{
+				gameObject.components.ForEach(component => Send(component, "OnDestroy"));
+			}
 			started.ExceptWith(gameObject.components);
 			foreach (Transform child in gameObject.transform.children)
 			{
