@@ -264,10 +264,10 @@ public class FluidField : MonoBehaviour
 		{
 			for (int y = 0; y < Defines.fluidTextureSize[1]; y++)
 			{
-				int mutex = GetMatrixPosition(x + 1, y + 1);
+				int matrixPosition = GetMatrixPosition(x + 1, y + 1);
 				float velocity = Mathf.Sqrt(
-						Mathf.Pow(Mathf.Abs(GetActiveVelocityXMatrix()[mutex]), 2) +
-						Mathf.Pow(Mathf.Abs(GetActiveVelocityYMatrix()[mutex]), 2)
+						Mathf.Pow(Mathf.Abs(GetActiveVelocityXMatrix()[matrixPosition]), 2) +
+						Mathf.Pow(Mathf.Abs(GetActiveVelocityYMatrix()[matrixPosition]), 2)
 					);
 				someTextureArray[GetTexturePosition(x, y)] = new Color
 					(
@@ -325,12 +325,12 @@ public class FluidField : MonoBehaviour
 		{
 			for (int y = 0; y < Defines.fluidTextureSize[1]; y++)
 			{
-				int mutex = GetMatrixPosition(x + 1, y + 1);
+				int matrixPosition = GetMatrixPosition(x + 1, y + 1);
 				float velocity = Mathf.Sqrt(
-						Mathf.Pow(Mathf.Abs(GetActiveVelocityXMatrix()[mutex]), 2) +
-						Mathf.Pow(Mathf.Abs(GetActiveVelocityYMatrix()[mutex]), 2)
+						Mathf.Pow(Mathf.Abs(GetActiveVelocityXMatrix()[matrixPosition]), 2) +
+						Mathf.Pow(Mathf.Abs(GetActiveVelocityYMatrix()[matrixPosition]), 2)
 					);
-				float density = GetActiveDensityMatrix()[mutex];
+				float density = GetActiveDensityMatrix()[matrixPosition];
 
 				someTextureArray[GetTexturePosition(x, y)] = new Color
 					(
