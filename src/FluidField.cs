@@ -209,7 +209,7 @@ public class FluidField : MonoBehaviour
 
 	private Vector2 FluidVelocityToWorldScalar()
 	{
-		return (Vector2)transform.localScale;
+		return transform.localScale;
 	}
 
 

@@ -51,7 +51,7 @@ public class InfectionMeter : MonoBehaviour
 	{
 		for(int x = 0; x < textureDimensions[0]; x++)
 		{
-			float col = (float)x / (float)textureDimensions[0];
+			float col = (float)x / textureDimensions[0];
 			float r = Mathf.Pow(col, 2.0f) * 0.7f;
 			float g = 0.4f + Mathf.Pow(col, 2.0f) * 0.6f;
 			float b = 0.8f - (col) * 0.6f;

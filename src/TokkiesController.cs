@@ -117,6 +117,6 @@ public class TokkiesController : MonoBehaviour
 	/// </summary>
 	float GetQuantizedAngle(float input, int dimensions)
 	{
-		return Mathf.RoundToInt(input / 360.0f * (float)dimensions) * 360.0f / (float)dimensions;
+		return Mathf.RoundToInt(input / 360.0f * dimensions) * 360.0f / dimensions;
 	}
 }
