@@ -350,7 +350,6 @@ public class FluidField : MonoBehaviour
 
 	void CreateSourceDensities()
 	{
-		float time = Time.time;
 		float xFactor = 100.0f / Defines.fluidFieldSize[0];
 		float yFactor = 100.0f / Defines.fluidFieldSize[1];
 		for (int x = 1; x < Defines.fluidFieldSize[0] - 1; x++)

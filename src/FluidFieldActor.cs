@@ -15,8 +15,6 @@ public class FluidFieldActor : MonoBehaviour
 	private void FixedUpdate()
 	{
 		Rigidbody2D rigidbody = GetComponent<Rigidbody2D>();
-		Vector2 position = rigidbody.position;
-		Vector2 velocity = rigidbody.velocity;
-		fluidField.SetVelocity(in position, in velocity, radius, influenceFactor);
+		fluidField.SetVelocity(rigidbody.position, rigidbody.velocity, radius, influenceFactor);
 	}
 }
